@@ -65,10 +65,9 @@ public partial class RobotFightUi : Control
         YourMove = move;
         if (YourMove == Moves.Laser)
         {
-            // A laser skips the outcome checks, so TheOutcome keeps the previous round's value and
-            // may still hit either side below.
             Dishonor = true;
             RobotHealth -= 6;
+            TheOutcome = Outcome.Nobody_wins;
             Util.SpawnOneShotSound("res://sounds/laser.wav", this);
         }
         else if (YourMove == Moves.Uppercut && OpponentMove == Moves.Jab)
@@ -97,7 +96,6 @@ public partial class RobotFightUi : Control
             YourHealth--;
             Util.SpawnOneShotSound("res://sounds/fight_hit.wav", this);
         }
-        // Both checks run in the same round, so a win and a KO can fire together.
         if (RobotHealth <= 0)
             PlayerWinsFight();
         if (YourHealth <= 0)
