@@ -21,20 +21,13 @@ public class ScriptPathAttribute : Attribute
 
 public class GodotObject
 {
-	/// <summary>Reaches an [Export] member by name, as a scene file sets it.</summary>
-	MemberInfo Member(string name) =>
-		GetType().GetMember(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)[0];
+	/// <summary>Reaches an [Export] field by name, as a scene file sets it.</summary>
+	FieldInfo Field(string name) =>
+		GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
-	public void Set(string property, object value)
-	{
-		if (Member(property) is FieldInfo field)
-			field.SetValue(this, value);
-		else
-			((PropertyInfo)Member(property)).SetValue(this, value);
-	}
+	public void Set(string property, object value) => Field(property).SetValue(this, value);
 
-	public object Get(string property) =>
-		Member(property) is FieldInfo field ? field.GetValue(this) : ((PropertyInfo)Member(property)).GetValue(this);
+	public object Get(string property) => Field(property).GetValue(this);
 }
 
 public class Node : GodotObject
