@@ -7,7 +7,7 @@ using Godot;
 public static class Scenes
 {
 	public const string Main = "res://maps/Default.tscn";
-	static readonly Vector2 WindowSize = new(1152, 648);
+	static readonly Vector2 WindowSize = new Window().GetVisibleRect().Size;
 
 	public static void Register()
 	{
