@@ -7,6 +7,7 @@ public partial class PirateStation : StaticBody3D
 
     public void TakeDamage(float amt)
     {
+        if (Health <= 0) return;
         Health -= amt;
         if (Health <= 0)
         {

@@ -18,6 +18,7 @@ public partial class ShipPC : CharacterBody3D
   float FireCharge = 0.0f;
 
   public void TakeDamage(float amt) {
+    if (Health <= 0) return;
     Health -= amt;
     if (Health <= 0) {
       var tree = this.GetTree();
