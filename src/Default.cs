@@ -100,12 +100,12 @@ public partial class Default : Control
                 ToggleManualVis();
                 return;
             }
-            if (@event is InputEventMouseButton) {
+            if (@event is InputEventMouseButton mouseButton) {
                 var manual = Util.FindChildByType<Manual>(this);
                 // Gives the click as a fraction of the viewport, e.g. x = 960 of 1920 is 0.5 and
                 // pages back. Clicks left of 0.3 do nothing, and exactly 0.6 pages back because
                 // that branch is tested first.
-                var pos = ((InputEventMouseButton) @event).Position / GetViewport().GetVisibleRect().End;
+                var pos = mouseButton.Position / GetViewport().GetVisibleRect().End;
                 GD.Print($"pos={pos}");
                     if (pos.X >= .3 && pos.X <= .6)
                     {

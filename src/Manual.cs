@@ -158,6 +158,6 @@ public partial class Manual : Node3D
 		pageMat.SetShaderParameter("flip_front_horizontally", flipFrontHorizontally);
 		pageMat.SetShaderParameter("flip_back_horizontally", flipBackHorizontally);
 
-		return pageMat as ShaderMaterial;
+		return pageMat;
 	}
 }

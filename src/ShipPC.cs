@@ -1,5 +1,4 @@
 using Godot;
-using System;
 
 public partial class ShipPC : CharacterBody3D
 {
@@ -22,7 +21,7 @@ public partial class ShipPC : CharacterBody3D
     Health -= amt;
     if (Health <= 0) {
       var tree = this.GetTree();
-      CrawlScreen.PutUpCrawlScreen(this, "You have been\ndestroyed!", (Action)(() => { tree.ChangeSceneToFile("res://maps/Default.tscn"); }));
+      CrawlScreen.PutUpCrawlScreen(this, "You have been\ndestroyed!", () => { tree.ChangeSceneToFile("res://maps/Default.tscn"); });
     }
   }
   

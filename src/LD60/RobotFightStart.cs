@@ -26,11 +26,11 @@ public partial class RobotFightStart : Area3D
 
 		// Only trigger a robot battle if this area has hit an InStationPC. That is, the player
 		// must be in their robot
-		if (other as InStationPC is not null)
+		if (other is InStationPC inStationPC)
 		{
 			GD.Print($"FIGHT START!");
 
-			(other as InStationPC).Frozen = true;
+			inStationPC.Frozen = true;
 
 			// Looks upward for the nearest Viewport, so the fight UI must sit under the same
 			// viewport as this area.
