@@ -62,12 +62,9 @@ public partial class EnergyBolt : Node3D
 			PlayedAudio = true;
 		}
 
-		var pos = GlobalPosition;
-		var trans = GlobalTransform;
-
 		// The bolt flies along its local -Z axis, which is forward in Godot, at Speed units per
 		// second.
-		GlobalPosition = pos + -trans.Basis.Z * Speed * (float)delta;
+		GlobalPosition += -GlobalTransform.Basis.Z * Speed * (float)delta;
 
 		TimeToLive -= (float)delta;
 

@@ -34,13 +34,11 @@ public partial class InStationPC : CharacterBody3D
 		// the body stops at once instead of drifting.
 		if(Input.IsActionPressed("forward"))
 		{
-			var trans = GlobalTransform;
-			Velocity = -trans.Basis.Z * MoveSpeed;
+			Velocity = -GlobalTransform.Basis.Z * MoveSpeed;
 		}
 		else if(Input.IsActionPressed("backward"))
 		{
-			var trans = GlobalTransform;
-			Velocity = trans.Basis.Z * MoveSpeed;
+			Velocity = GlobalTransform.Basis.Z * MoveSpeed;
 		}
 		else
 		{

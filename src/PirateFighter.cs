@@ -25,8 +25,7 @@ public partial class PirateFighter : AnimatableBody3D
 			if (distance.Length() < 80)
 			{
 
-				var dirPlayer = player.GlobalPosition - GlobalPosition;
-				var normalPlayer = dirPlayer.Normalized();
+				var normalPlayer = distance.Normalized();
 
 				var normalDir = -GlobalTransform.Basis.Z.Normalized();
 				var angle = normalDir.SignedAngleTo(normalPlayer, Vector3.Up);
