@@ -7,7 +7,7 @@ public partial class Default : Control
     /// thirty frames.
     /// </summary>
     [Export] private bool ThirtyFPSMode = true;
-    private ulong LastShipMode;
+    private ulong LastModeSwitchTime;
     private ulong LastFrameRenderTime;
     public override void _Ready()
     {
@@ -132,7 +132,7 @@ public partial class Default : Control
     {
         // Both modes share one timestamp, so any switch within 500 ms of the last one is refused
         // and returns false.
-        if (Time.GetTicksMsec() - LastShipMode < 500)
+        if (Time.GetTicksMsec() - LastModeSwitchTime < 500)
         {
             GD.Print("Too soon!");
             return false;
@@ -142,18 +142,18 @@ public partial class Default : Control
         Util.FindChildByType<Camera3D>(Util.FindChildByName<Node3D>(this, "ShipPC")).Current = true;
         // Hidden here, and StationMode never shows it again.
         Util.FindChildByName<Label>(this, "EncryptedCoordinates").Visible = false;
-        LastShipMode = Time.GetTicksMsec();
+        LastModeSwitchTime = Time.GetTicksMsec();
         return true;
     }
 
     public bool StationMode()
     {
-        if (Time.GetTicksMsec() - LastShipMode < 500)
+        if (Time.GetTicksMsec() - LastModeSwitchTime < 500)
         {
             GD.Print("Too soon!");
             return false;
         }
-        LastShipMode = Time.GetTicksMsec();
+        LastModeSwitchTime = Time.GetTicksMsec();
         GD.Print("Station mode!");
         Util.FindChildByType<Camera3D>(Util.FindChildByName<Node3D>(this, "InStationPC")).Current = true;
         Util.FindChildByType<Camera3D>(Util.FindChildByName<Node3D>(this, "ShipPC")).Current = false;

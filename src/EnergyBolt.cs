@@ -29,21 +29,21 @@ public partial class EnergyBolt : Node3D
 
 		// One hit can match several checks, and each match frees the bolt. The hit sound plays on
 		// every contact, even when nothing is damaged.
-		if(CanHitEnemy && thing is PirateFighter other)
+		if(CanHitEnemy && thing is PirateFighter fighter)
 		{
-			other.TakeDamage(1f);
+			fighter.TakeDamage(1f);
 			QueueFree();
 		}
 
-		if(CanHitEnemy && thing is PirateStation other2)
+		if(CanHitEnemy && thing is PirateStation station)
 		{
-			other2.TakeDamage(1f);
+			station.TakeDamage(1f);
 			QueueFree();
 		}
 
-		if(CanHitPlayer && thing is ShipPC other3)
+		if(CanHitPlayer && thing is ShipPC ship)
 		{
-			other3.TakeDamage(1f);
+			ship.TakeDamage(1f);
 			QueueFree();
 		}
 

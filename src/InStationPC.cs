@@ -1,5 +1,4 @@
 using Godot;
-using System;
 
 [ScriptPath("res://actors/InStationPC.cs")]
 public partial class InStationPC : CharacterBody3D
@@ -7,7 +6,7 @@ public partial class InStationPC : CharacterBody3D
 	[Export] private float SpinRate = 1f;
 	[Export] private float MoveSpeed;
 
-	public Boolean Frozen = false;
+	public bool Frozen = false;
 
 	public override void _PhysicsProcess(double delta)
 	{

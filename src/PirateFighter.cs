@@ -29,16 +29,16 @@ public partial class PirateFighter : AnimatableBody3D
 
 				var normalDir = -GlobalTransform.Basis.Z.Normalized();
 				var angle = normalDir.SignedAngleTo(normalPlayer, Vector3.Up);
-				var chasSpeed = 4f * (float)delta;
+				var turnStep = 4f * (float)delta;
 				// The turn rate is 4 radians per second; once the remaining angle is smaller than
 				// one step, the fighter snaps to face the player.
-				if (Mathf.Abs(angle) < chasSpeed)
+				if (Mathf.Abs(angle) < turnStep)
 				{
 					LookAt(player.GlobalPosition);
 				}
 				else
 				{
-					RotateY((angle / Mathf.Abs(angle) * chasSpeed));
+					RotateY((angle / Mathf.Abs(angle) * turnStep));
 				}
 
 				// It only moves forward once almost aligned, within 0.05 radians.

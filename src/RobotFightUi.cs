@@ -101,8 +101,8 @@ public partial class RobotFightUi : Control
         if (YourHealth <= 0)
         {
             // Fetch the tree now so the callback still has it when the crawl screen finishes.
-            SceneTree t = GetTree();
-            CrawlScreen.PutUpCrawlScreen(this, "KO! Better luck\nnext time!", () => t.ChangeSceneToFile("res://maps/Default.tscn"));
+            SceneTree tree = GetTree();
+            CrawlScreen.PutUpCrawlScreen(this, "KO! Better luck\nnext time!", () => tree.ChangeSceneToFile("res://maps/Default.tscn"));
 
         }
         UpdateBoxes();

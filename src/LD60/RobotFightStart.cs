@@ -16,11 +16,11 @@ public partial class RobotFightStart : Area3D
 
 		// Subscribed once here; the handler runs for every physics body entering, not just the
 		// player.
-		BodyEntered += AreaEnteredHandler;
+		BodyEntered += BodyEnteredHandler;
 
 	}
 
-	private void AreaEnteredHandler(Node3D other)
+	private void BodyEnteredHandler(Node3D other)
 	{
 		GD.Print($"{other} has entered the area");
 
