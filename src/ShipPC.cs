@@ -33,7 +33,7 @@ public partial class ShipPC : CharacterBody3D
       return;
     }
   
-    var velocity = Util.Vec(0.0f, 0.0f, 0.0f);
+    var velocity = Vector3.Zero;
 
 
     // FireCharge counts seconds since the last volley, so one pair fires at most every 0.35 s.
